@@ -1,4 +1,3 @@
-using Humbaba.Authorization.Abstractions;
 using Kelpie.Abstractions.Interfaces;
 using Kelpie.Abstractions.Models;
 using Kelpie.AspNet.Dto;

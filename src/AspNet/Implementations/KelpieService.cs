@@ -1,7 +1,6 @@
 using Gallatro.Authorization.Services;
 using Kelpie.Abstractions.Attributes;
 using Kelpie.Abstractions.Exceptions;
-using Kelpie.Abstractions.Extents;
 using Kelpie.Abstractions.Interfaces;
 using Kelpie.Abstractions.Models;
 using Microsoft.Extensions.DependencyInjection;

@@ -1,0 +1,9 @@
+namespace Kelpie.Abstractions.Interfaces
+{
+    /// <summary>
+    /// Filtre de recherche des données Kelpie.
+    /// </summary>
+    public interface IKelpieFilter
+    {
+    }
+}
