@@ -14,7 +14,7 @@ namespace Kelpie.Tests
         private readonly HttpClient m_Client = factory.CreateClient();
         private readonly string m_Title = Guid.NewGuid().ToString();
 
-        private Task<HttpResponseMessage> Send(HttpMethod method, string route, object body, string typeName = "Note")
+        private Task<HttpResponseMessage> Send(HttpMethod method, string route, object body)
             => m_Client.SendAsync(new HttpRequestMessage(method, "api/Kelpie/Kelpie.Example/Note/" + route)
             {
                 // Les données sont lues avec les options par défaut du sérialiseur : noms tels quels.
@@ -28,8 +28,8 @@ namespace Kelpie.Tests
             return await response.Content.ReadAsStringAsync();
         }
 
-        private async Task<HttpResponseMessage> Read(string id)
-            => await Send(HttpMethod.Post, "Read/" + id, new { TypeAssemblyName = "Kelpie.Example", TypeName = "Note" });
+        private Task<HttpResponseMessage> Read(string id)
+            => Send(HttpMethod.Post, "Read/" + id, new { TypeAssemblyName = "Kelpie.Example", TypeName = "Note" });
 
         private async Task<PaginationContainer<Note>> Read(string? title, int pageIndex, int pageSize)
         {
