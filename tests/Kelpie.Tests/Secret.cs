@@ -20,16 +20,19 @@ namespace Kelpie.Tests
     {
         public static int Calls;
 
-        public Task<string> Create(Secret data, ClaimsPrincipal? claimsPrincipal = null, CancellationToken cancellationToken = default)
+        private static Task<string> Count()
             => Task.FromResult((++Calls).ToString());
+
+        public Task<string> Create(Secret data, ClaimsPrincipal? claimsPrincipal = null, CancellationToken cancellationToken = default)
+            => Count();
 
         public Task<Secret> Read(string id, ClaimsPrincipal? claimsPrincipal = null, CancellationToken cancellationToken = default)
             => Task.FromResult(new Secret());
 
         public Task Update(Secret data, ClaimsPrincipal? claimsPrincipal = null, CancellationToken cancellationToken = default)
-            => Create(data);
+            => Count();
 
         public Task Delete(string id, ClaimsPrincipal? claimsPrincipal = null, CancellationToken cancellationToken = default)
-            => Create(new Secret());
+            => Count();
     }
 }
