@@ -1,6 +1,7 @@
 using ErrorHandler.Abstractions;
 using Kelpie.Abstractions.Exceptions;
 using Kelpie.AspNet.ApiControllers;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Logging;
@@ -21,30 +22,30 @@ namespace Kelpie.AspNet.Attributes
         /// </summary>
         public override void OnException(ExceptionContext context)
         {
-            var statusCode = 500;
+            var statusCode = StatusCodes.Status500InternalServerError;
             ErrorData errorData = new(context.Exception.Message, true);
 
             switch (context.Exception)
             {
                 case BadRequestKelpieException badRequestException:
                     m_Logger.LogError(badRequestException, badRequestException.Message);
-                    statusCode = 400;
+                    statusCode = StatusCodes.Status400BadRequest;
                     break;
 
                 case UnauthorizedKelpieException unauthorizedKelpieException:
                     m_Logger.LogError(unauthorizedKelpieException, unauthorizedKelpieException.Message);
-                    statusCode = 401;
+                    statusCode = StatusCodes.Status401Unauthorized;
                     break;
 
                 case ForbiddenKelpieException forbiddenKelpieException:
                     m_Logger.LogError(forbiddenKelpieException, forbiddenKelpieException.Message);
-                    statusCode = 403;
+                    statusCode = StatusCodes.Status403Forbidden;
                     break;
 
                 case FatalErrorKelpieException fatalErrorKelpieException:
                     m_Logger.LogError(fatalErrorKelpieException, fatalErrorKelpieException.Message);
                     errorData = new ErrorData(fatalErrorKelpieException.Message, true);
-                    statusCode = 500;
+                    statusCode = StatusCodes.Status500InternalServerError;
                     break;
 
                 default:
