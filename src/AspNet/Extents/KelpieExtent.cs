@@ -44,8 +44,7 @@ namespace Kelpie.AspNet.Extents
             if (types == null)
                 types = [];
 
-            var methodInfoInContextGeneric = typeof(KelpieExtent).GetMethod(methodId, bindingFlags, null, types, null).MakeGenericMethod(type);
-            return methodInfoInContextGeneric;
+            return typeof(KelpieExtent).GetMethod(methodId, bindingFlags, null, types, null).MakeGenericMethod(type);
         }
         /// <summary>
         /// Obtenir le résultat d'un appel asynchrone à une méthode.
@@ -102,7 +101,7 @@ namespace Kelpie.AspNet.Extents
                 .GetMethod(nameof(Read), BindingFlags.Static | BindingFlags.NonPublic, null, [typeof(IKelpieService), typeof(JsonObject), typeof(ClaimsPrincipal), typeof(CancellationToken)], null)!
                 .MakeGenericMethod(dataType, filterType);
 
-            var serviceAsync = methodService.Invoke(kelpieService, [kelpieService, body.Filter, claimsPrincipal, cancellationToken]) as Task ?? Task.CompletedTask;
+            var serviceAsync = methodService.Invoke(null, [kelpieService, body.Filter, claimsPrincipal, cancellationToken]) as Task ?? Task.CompletedTask;
             await serviceAsync;
 
             return serviceAsync.GetResultValue();
@@ -125,7 +124,7 @@ namespace Kelpie.AspNet.Extents
 
         internal static Task Update(this IKelpieService kelpieService, KelpieDataServerBody body, ClaimsPrincipal claimsPrincipal, CancellationToken cancellationToken)
             => (Task)GetGenericMethodInfo(GetTypeFromString(body.TypeAssemblyName, body.TypeName), nameof(Update), [typeof(IKelpieService), typeof(JsonObject), typeof(ClaimsPrincipal), typeof(CancellationToken)])
-                                .Invoke(kelpieService, [kelpieService, body.Data, claimsPrincipal, cancellationToken])!;
+                                .Invoke(null, [kelpieService, body.Data, claimsPrincipal, cancellationToken])!;
 
         private static async Task Update<T>(this IKelpieService kelpieService, JsonObject dataSerialized, ClaimsPrincipal claimsPrincipal, CancellationToken cancellationToken)
             where T : IKelpieData
