@@ -87,12 +87,12 @@ namespace Kelpie.AspNet.Extents
             return serviceCollection;
         }
 
-        public static void DiscoverKelpieServices(this ServiceDiscoverer context)
+        public static void DiscoverKelpieServices(this ServiceDiscoverer serviceDiscoverer)
         {
-            context.Context.DefinitionsAssemblies.Add(typeof(IKelpieService).Assembly);
-            context.Context.ImplementationsAssemblies.Add(typeof(PaginationFilterData).Assembly);
+            serviceDiscoverer.Context.DefinitionsAssemblies.Add(typeof(IKelpieService).Assembly);
+            serviceDiscoverer.Context.ImplementationsAssemblies.Add(typeof(PaginationFilterData).Assembly);
 
-            context.DiscoveringServices<KelpieServiceAttribute>(ServiceLifetime.Transient);
+            serviceDiscoverer.DiscoveringServices<KelpieServiceAttribute>(ServiceLifetime.Transient);
         }
     }
 }
